@@ -65,7 +65,7 @@ namespace Capture2.Capture_The_Webcam
 
         private string NameFihUpdtSave = "updatCAMSCREEN.ini";
 
-        private string AdressFihUpdt = "https://galravan.example/2016/updt/" + "updatCAMSCREEN.ini";
+        private string AdressFihUpdt = MySettingsProperty.Settings.cnf_AdressUpdt + "updatCAMSCREEN.ini";
 
         private string SiteUpdt = "https://galravan.example/?page_id=281";
 
@@ -666,6 +666,7 @@ namespace Capture2.Capture_The_Webcam
 
         private void ConfFormSizeAxesOpen()
         {
+            StartPosition = FormStartPosition.Manual;
             Width = MySettingsProperty.Settings.cnf_WithForm;
             Height = MySettingsProperty.Settings.cnf_HeightForm;
             Location = new Point(MySettingsProperty.Settings.cnf_XposForm, MySettingsProperty.Settings.cnf_YposForm);

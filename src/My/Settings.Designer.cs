@@ -62,6 +62,15 @@ namespace Capture2.My {
                 this["cnf_YposForm"] = value;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://galravan.example/2016/updt/")]
+        public string cnf_AdressUpdt {
+            get {
+                return ((string)(this["cnf_AdressUpdt"]));
+            }
+        }
     }
 }
 
