@@ -82,7 +82,7 @@ namespace Capture2.Tests
             return form;
         }
 
-        public static void Pump(int milliseconds = 150)
+        public static void Pump(int milliseconds = 250)
         {
             var watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < milliseconds)

@@ -17,13 +17,14 @@ namespace Capture2.Tests
         public void AlertErrorLogsADatedEntryAndAsksWhetherToOpenIt()
         {
             string log = Path.Combine(Application.StartupPath, "errorFile.log");
-            File.Delete(log);
+            File.WriteAllText(log, "earlier entry\r\n");
             using (var boxes = new Boxes())
             {
                 Assert.Equal("TestSection", new Form1().AlertERROR("TestSection", "test message"));
                 Assert.Contains("Open, error log file?", boxes.Shown.Single());
             }
             string entry = File.ReadAllText(log);
+            Assert.StartsWith("earlier entry\r\n", entry);
             var date = DateTime.Parse(Regex.Match(entry, @"Date: \[ (.+) \]").Groups[1].Value);
             Assert.InRange(DateTime.Now - date, TimeSpan.Zero, TimeSpan.FromMinutes(1));
             Assert.Contains("Error section [ TestSection ]", entry);
