@@ -20,11 +20,10 @@ using Xunit;
 
 namespace Capture2.Tests
 {
-    /// <summary>Answers every message box while it lives, and keeps each box's "caption: text".</summary>
+    /// <summary>Answers every message box No (or its only button) while it lives, and keeps each box's "caption: text".</summary>
     sealed class Boxes : IDisposable
     {
         public readonly List<string> Shown = new List<string>();
-        public string Answer = "No";
         private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 10 };
 
         public Boxes()
@@ -35,7 +34,7 @@ namespace Capture2.Tests
                 {
                     Shown.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
                     var buttons = box.Controls.OfType<Button>().ToList();
-                    (buttons.FirstOrDefault(b => b.Text == Answer) ?? buttons.First()).PerformClick();
+                    (buttons.FirstOrDefault(b => b.Text == "No") ?? buttons.First()).PerformClick();
                 }
             };
             timer.Start();
@@ -82,10 +81,10 @@ namespace Capture2.Tests
             return form;
         }
 
-        public static void Pump(int milliseconds = 250)
+        public static void Pump()
         {
             var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < milliseconds)
+            while (watch.ElapsedMilliseconds < 250)
             {
                 Application.DoEvents();
                 Thread.Sleep(5);
