@@ -100,16 +100,22 @@ namespace Capture2.Tests
             return port;
         }
 
-        /// <summary>Holds Ctrl and the key down on the X server until the form's timer has polled them.</summary>
-        public static void PressCtrl(string key)
+        /// <summary>Holds the keys down together on the X server until the form's timer has polled them.</summary>
+        public static void Press(params string[] keys)
         {
-            Xdotool("keydown ctrl keydown " + key);
+            Xdotool("keydown " + string.Join(" keydown ", keys));
             Pump();
-            Xdotool("keyup " + key + " keyup ctrl");
+            Xdotool("keyup " + string.Join(" keyup ", keys.Reverse()));
             Pump();
         }
 
-        public static void Xdotool(string arguments) => Process.Start("xdotool", arguments).WaitForExit();
+        public static string Xdotool(string arguments)
+        {
+            var xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            var output = xdotool.StandardOutput.ReadToEnd();
+            xdotool.WaitForExit();
+            return output;
+        }
 
         public static object Call(Form1 form, string method, params object[] arguments) =>
             typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, arguments);

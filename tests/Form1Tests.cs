@@ -68,17 +68,20 @@ namespace Capture2.Tests
             using (new Boxes())
             {
                 var form = Desktop.Start();
-                Desktop.PressCtrl("t");
+                Desktop.Press("ctrl", "t");
                 Assert.True(form.TopMost);
                 Assert.Equal("NO TOP", form.TopNotop_Mnu.Text);
                 form.TopNotop_Mnu.PerformClick();
                 Assert.False(form.TopMost);
                 Assert.Equal("TOP", form.TopNotop_Mnu.Text);
-                Desktop.PressCtrl("r");
+                Desktop.Press("ctrl");
+                Desktop.Press("t");
+                Assert.False(form.TopMost); // Ctrl was let go before the letter
+                Desktop.Press("ctrl", "r");
                 Assert.Equal(FormBorderStyle.None, form.FormBorderStyle);
                 form.Resize_Mnu.PerformClick();
                 Assert.Equal(FormBorderStyle.SizableToolWindow, form.FormBorderStyle);
-                Desktop.PressCtrl("z");
+                Desktop.Press("ctrl", "z");
                 Assert.Equal(new Size(250, 250), form.Size);
                 form.Close();
             }
@@ -213,7 +216,9 @@ namespace Capture2.Tests
                 form.Close();
                 MySettings.Default.Reload();
                 var next = Desktop.Start();
-                Assert.Equal(bounds, next.Bounds);
+                Assert.Equal(bounds.Size, next.Size);
+                // the place as the X server has it: Mono's Location sometimes reads 0,0 under a window manager
+                Assert.Equal("Position: 60,70", Regex.Match(Desktop.Xdotool("search --name ^CamoCube$ getwindowgeometry"), "Position: [0-9,]+").Value);
                 next.Close();
             }
         }

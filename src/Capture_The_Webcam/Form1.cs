@@ -106,7 +106,7 @@ namespace Capture2.Capture_The_Webcam
 
         public bool GetControl()
         {
-            var Control = GetAsyncKeyState(17) != 0;
+            var Control = (GetAsyncKeyState(17) & 0x8000) != 0;
             return Control;
         }
 
@@ -250,6 +250,7 @@ namespace Capture2.Capture_The_Webcam
             }
             else
             {
+                Marshal.ReleaseComObject(ppEnumMoniker);
                 throw new ApplicationException("Unable to access video capture device!");
             }
 
@@ -330,15 +331,20 @@ namespace Capture2.Capture_The_Webcam
                 rot = null;
             }
 
-            Marshal.ReleaseComObject(MediaControl);
+            if (MediaControl != null)
+                Marshal.ReleaseComObject(MediaControl);
             MediaControl = null;
-            Marshal.ReleaseComObject(MediaEventEx);
+            if (MediaEventEx != null)
+                Marshal.ReleaseComObject(MediaEventEx);
             MediaEventEx = null;
-            Marshal.ReleaseComObject(VideoWindow);
+            if (VideoWindow != null)
+                Marshal.ReleaseComObject(VideoWindow);
             VideoWindow = null;
-            Marshal.ReleaseComObject(GraphBuilder);
+            if (GraphBuilder != null)
+                Marshal.ReleaseComObject(GraphBuilder);
             GraphBuilder = null;
-            Marshal.ReleaseComObject(CaptureGraphBuilder);
+            if (CaptureGraphBuilder != null)
+                Marshal.ReleaseComObject(CaptureGraphBuilder);
             CaptureGraphBuilder = null;
         }
 
@@ -366,7 +372,7 @@ namespace Capture2.Capture_The_Webcam
         {
             if (VideoWindow != null)
             {
-                VideoWindow.SetWindowPosition(0, 0, Width, ClientSize.Height);
+                VideoWindow.SetWindowPosition(0, 0, ClientSize.Width, ClientSize.Height);
             }
         }
 
@@ -805,9 +811,10 @@ namespace Capture2.Capture_The_Webcam
             try
             {
                 MyProject.Computer.Network.DownloadFile(AdressFihUpdt, FolderTemp + "\\" + NameFihUpdtSave);
-                var sr = new StreamReader(FolderTemp + "\\" + NameFihUpdtSave, Encoding.Default);
-                VerifUpdateWeb = Conversions.ToInteger(sr.ReadToEnd());
-                sr.Close();
+                using (var sr = new StreamReader(FolderTemp + "\\" + NameFihUpdtSave, Encoding.Default))
+                {
+                    VerifUpdateWeb = Conversions.ToInteger(sr.ReadToEnd());
+                }
                 if (VerifUpdateWeb != Conversions.ToDouble(VersionUpdt))
                 {
                     AnnonceUpdate();
@@ -817,6 +824,11 @@ namespace Capture2.Capture_The_Webcam
             {
                 File.Create(FolderTemp + "\\" + NameFihUpdtSave).Close();
                 MessageBox.Show(messageUPDTerror, messageVerifUpdt, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+            catch (InvalidCastException exc)
+            {
+                var ERR_UpdateVerif = exc;
+                AlertERROR("UpdateVerif", ERR_UpdateVerif.Message);
             }
         }
 
@@ -830,9 +842,10 @@ namespace Capture2.Capture_The_Webcam
             try
             {
                 MyProject.Computer.Network.DownloadFile(AdressFihUpdt, FolderTemp + "\\" + NameFihUpdtSave);
-                var sr = new StreamReader(FolderTemp + "\\" + NameFihUpdtSave, Encoding.Default);
-                VerifUpdateWeb = Conversions.ToInteger(sr.ReadToEnd());
-                sr.Close();
+                using (var sr = new StreamReader(FolderTemp + "\\" + NameFihUpdtSave, Encoding.Default))
+                {
+                    VerifUpdateWeb = Conversions.ToInteger(sr.ReadToEnd());
+                }
                 if (VerifUpdateWeb != Conversions.ToDouble(VersionUpdt))
                 {
                     AnnonceUpdate();
@@ -846,6 +859,11 @@ namespace Capture2.Capture_The_Webcam
             {
                 File.Create(FolderTemp + "\\" + NameFihUpdtSave).Close();
                 MessageBox.Show(messageUPDTerror, messageVerifUpdt, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            }
+            catch (InvalidCastException exc)
+            {
+                var ERR_UpdateVerifClik = exc;
+                AlertERROR("UpdateVerifClik", ERR_UpdateVerifClik.Message);
             }
         }
 
