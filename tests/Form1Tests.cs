@@ -54,7 +54,7 @@ namespace Capture2.Tests
                     Desktop.Xdotool("search --name " + form.Text + " windowactivate");
                     Desktop.Pump();
                 });
-                Assert.Matches(@"StopWhenReady, stopped\n(.*\n)*.*Run, running\n(.*\n)*.*SetWindowPosition 0,0 " + form.Width + "x" + form.ClientSize.Height, driven);
+                Assert.Matches(@"StopWhenReady, stopped\n(.*\n)*.*Run, running\n(.*\n)*.*SetWindowPosition 0,0 " + form.ClientSize.Width + "x" + form.ClientSize.Height, driven);
                 Assert.Contains("NotifyOwnerMessage", driven);
                 string closed = Desktop.NativeStandardError(form.Close);
                 Assert.Contains("CaptureGraphBuilder2 released, freed", closed);

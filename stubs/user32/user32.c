@@ -33,9 +33,10 @@ short GetAsyncKeyState(int vKey)
     /* every call looks at every key, so a key that went down since the last call for it is seen
      * even when it is up again by then */
     for (v = 17; v <= 'Z'; v = v == 17 ? 'A' : v + 1) {
-        if (isDown(keys, v) && !wasDown[v])
+        int down = isDown(keys, v);
+        if (down && !wasDown[v])
             pressed[v] = 1;
-        wasDown[v] = (unsigned char)isDown(keys, v);
+        wasDown[v] = (unsigned char)down;
     }
     /* high bit while the key is down, low bit when it went down since the previous call for it */
     state = (short)((wasDown[vKey] ? 0x8000 : 0) | pressed[vKey]);
