@@ -106,8 +106,7 @@ namespace Capture2.Capture_The_Webcam
 
         public bool GetControl()
         {
-            var Control = (GetAsyncKeyState(17) & 0x8000) != 0;
-            return Control;
+            return (GetAsyncKeyState(17) & 0x8000) != 0;
         }
 
         [STAThread]
@@ -213,9 +212,8 @@ namespace Capture2.Capture_The_Webcam
                 MediaControl.Run();
                 CurrentState = PlayState.Running;
             }
-            catch (Exception exc)
+            catch (Exception ERR_CaptureVideo)
             {
-                var ERR_CaptureVideo = exc;
                 AlertERROR("CaptureVideo", ERR_CaptureVideo.Message + "--" + ERR_CaptureVideo.GetType().ToString());
             }
         }
@@ -658,9 +656,8 @@ namespace Capture2.Capture_The_Webcam
                 ConfFormSizeAxesSave();
                 ProjectData.EndApp();
             }
-            catch (Exception exc)
+            catch (Exception ERR_GoExit)
             {
-                var ERR_GoExit = exc;
                 AlertERROR("Exit_Mnu_Click", ERR_GoExit.Message + "--" + ERR_GoExit.GetType().ToString());
             }
         }
@@ -711,9 +708,8 @@ namespace Capture2.Capture_The_Webcam
                 Width = 250;
                 Height = 250;
             }
-            catch (Exception exc)
+            catch (Exception ERR_ChangeSizeForm)
             {
-                var ERR_ChangeSizeForm = exc;
                 AlertERROR("ChangeSizeForm", ERR_ChangeSizeForm.Message + "--" + ERR_ChangeSizeForm.GetType().ToString());
             }
         }
@@ -754,9 +750,8 @@ namespace Capture2.Capture_The_Webcam
                 if (valTrace == 1)
                     Location = new Point(Cursor.Position.X + 0, Cursor.Position.Y + 40);
             }
-            catch (Exception exc)
+            catch (Exception ERR_Timo_Tick)
             {
-                var ERR_Timo_Tick = exc;
                 AlertERROR("Timo_Tick", ERR_Timo_Tick.Message + "--" + ERR_Timo_Tick.GetType().ToString());
             }
         }
@@ -825,9 +820,8 @@ namespace Capture2.Capture_The_Webcam
                 File.Create(FolderTemp + "\\" + NameFihUpdtSave).Close();
                 MessageBox.Show(messageUPDTerror, messageVerifUpdt, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            catch (InvalidCastException exc)
+            catch (InvalidCastException ERR_UpdateVerif)
             {
-                var ERR_UpdateVerif = exc;
                 AlertERROR("UpdateVerif", ERR_UpdateVerif.Message);
             }
         }
@@ -860,9 +854,8 @@ namespace Capture2.Capture_The_Webcam
                 File.Create(FolderTemp + "\\" + NameFihUpdtSave).Close();
                 MessageBox.Show(messageUPDTerror, messageVerifUpdt, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
-            catch (InvalidCastException exc)
+            catch (InvalidCastException ERR_UpdateVerifClik)
             {
-                var ERR_UpdateVerifClik = exc;
                 AlertERROR("UpdateVerifClik", ERR_UpdateVerifClik.Message);
             }
         }
@@ -879,25 +872,22 @@ namespace Capture2.Capture_The_Webcam
                     ProjectData.EndApp();
                 }
             }
-            catch (Exception exc)
+            catch (Exception ERR_AnnonceUpdate)
             {
-                var ERR_AnnonceUpdate = exc;
                 AlertERROR("AnnonceUpdate", ERR_AnnonceUpdate.Message);
             }
         }
 
-        public string AlertERROR(string numERROR, string NotifERROR)
+        public string AlertERROR(string sectionERROR, string NotifERROR)
         {
             var messERROR = "Error! The program will continue." + "\r\nOpen, error log file?" + "\r\n[" + Application.StartupPath + "\\" + "errorFile.log" + "]";
             var titleERROR = "CamoCube - Error -";
-            string sectionERROR;
-            sectionERROR = numERROR;
             var w = File.AppendText(Application.StartupPath + "\\" + "errorFile.log");
             w.Write("----------------------------------------------------------------------------------");
             w.WriteLine();
             w.Write("Date: [ " + Conversions.ToString(DateAndTime.Now) + " ] | CamoCube - Main_Frm");
             w.WriteLine();
-            w.Write("Error section [ " + numERROR + " ]");
+            w.Write("Error section [ " + sectionERROR + " ]");
             w.WriteLine();
             w.Write("Error message:\r\n" + NotifERROR);
             w.WriteLine();
