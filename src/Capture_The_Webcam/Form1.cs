@@ -55,7 +55,7 @@ namespace Capture2.Capture_The_Webcam
         
         private int valTrace = 0;
 
-        private object keyPressed;
+        private short keyPressed;
 
         private string FolderTemp = Environment.GetEnvironmentVariable("temp");
 
@@ -716,7 +716,7 @@ namespace Capture2.Capture_The_Webcam
 
         private void TopNoTop()
         {
-            if (Operators.CompareString(TopNotop_Mnu.Text, "TOP", false) == 0)
+            if (TopNotop_Mnu.Text == "TOP")
             {
                 TopNotop_Mnu.Text = "NO TOP";
                 TopMost = true;
@@ -730,7 +730,7 @@ namespace Capture2.Capture_The_Webcam
 
         private void FollowCursor()
         {
-            if (Operators.CompareString(Trace_Mnu.Text, "Tracking Cursor On", false) == 0)
+            if (Trace_Mnu.Text == "Tracking Cursor On")
             {
                 Trace_Mnu.Text = "Tracking Cursor Off";
                 valTrace = 1;
@@ -759,37 +759,37 @@ namespace Capture2.Capture_The_Webcam
         private void KeyWordStart()
         {
             keyPressed = GetAsyncKeyState(70);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 FollowCursor();
             }
 
             keyPressed = GetAsyncKeyState(77);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 OpenMenu();
             }
 
             keyPressed = GetAsyncKeyState(82);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 ResizeFORM();
             }
 
             keyPressed = GetAsyncKeyState(84);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 TopNoTop();
             }
 
             keyPressed = GetAsyncKeyState(88);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 GoExit();
             }
 
             keyPressed = GetAsyncKeyState(90);
-            if (Operators.ConditionalCompareObjectEqual(keyPressed, -32767, false) && GetControl())
+            if (keyPressed == -32767 && GetControl())
             {
                 ChangeSizeForm();
             }
@@ -866,7 +866,7 @@ namespace Capture2.Capture_The_Webcam
             var r = MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
             try
             {
-                if (Operators.ConditionalCompareObjectEqual(r, DialogResult.Yes, false))
+                if (r == DialogResult.Yes)
                 {
                     Process.Start(SiteUpdt);
                     ProjectData.EndApp();
@@ -895,7 +895,7 @@ namespace Capture2.Capture_The_Webcam
             w.WriteLine();
             w.Close();
             var saveERROR = MessageBox.Show(messERROR, titleERROR, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-            if (Operators.ConditionalCompareObjectEqual(saveERROR, DialogResult.Yes, false))
+            if (saveERROR == DialogResult.Yes)
             {
                 Process.Start(Application.StartupPath + "\\" + "errorFile.log");
             }
