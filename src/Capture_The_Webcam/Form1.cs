@@ -35,7 +35,7 @@ namespace Capture2.Capture_The_Webcam
  
         private PlayState CurrentState = PlayState.Stopped;
 
-        private int D;
+        private int WM_APP;
         
         public int WM_GRAPHNOTIFY;
         
@@ -98,15 +98,15 @@ namespace Capture2.Capture_The_Webcam
             MouseDown += Main_Frm_MouseDown;
             MouseMove += Form1_MouseMove;
             Resize += Form1_Resize1;
-            D = Convert.ToInt32("0X8000", 16);
-            WM_GRAPHNOTIFY = checked(D + 1);
+            WM_APP = 0x8000;
+            WM_GRAPHNOTIFY = checked(WM_APP + 1);
             message = "Update For " + NameSoft + " available, download now ?";
             caption = "Update For " + NameSoft;
         }
 
         public bool GetControl()
         {
-            return (GetAsyncKeyState(17) & 0x8000) != 0;
+            return (GetAsyncKeyState((int)Keys.ControlKey) & 0x8000) != 0;
         }
 
         [STAThread]
@@ -758,37 +758,37 @@ namespace Capture2.Capture_The_Webcam
 
         private void KeyWordStart()
         {
-            keyPressed = GetAsyncKeyState(70);
+            keyPressed = GetAsyncKeyState((int)Keys.F);
             if (keyPressed == -32767 && GetControl())
             {
                 FollowCursor();
             }
 
-            keyPressed = GetAsyncKeyState(77);
+            keyPressed = GetAsyncKeyState((int)Keys.M);
             if (keyPressed == -32767 && GetControl())
             {
                 OpenMenu();
             }
 
-            keyPressed = GetAsyncKeyState(82);
+            keyPressed = GetAsyncKeyState((int)Keys.R);
             if (keyPressed == -32767 && GetControl())
             {
                 ResizeFORM();
             }
 
-            keyPressed = GetAsyncKeyState(84);
+            keyPressed = GetAsyncKeyState((int)Keys.T);
             if (keyPressed == -32767 && GetControl())
             {
                 TopNoTop();
             }
 
-            keyPressed = GetAsyncKeyState(88);
+            keyPressed = GetAsyncKeyState((int)Keys.X);
             if (keyPressed == -32767 && GetControl())
             {
                 GoExit();
             }
 
-            keyPressed = GetAsyncKeyState(90);
+            keyPressed = GetAsyncKeyState((int)Keys.Z);
             if (keyPressed == -32767 && GetControl())
             {
                 ChangeSizeForm();
