@@ -97,7 +97,7 @@ namespace Capture2.Capture_The_Webcam
             MouseWheel += Main_Frm_MouseWheel;
             MouseDown += Main_Frm_MouseDown;
             MouseMove += Form1_MouseMove;
-            Resize += Form1_Resize1;
+            Resize += Form1_Resize;
             WM_APP = 0x8000;
             WM_GRAPHNOTIFY = checked(WM_APP + 1);
             message = "Update For " + NameSoft + " available, download now ?";
@@ -586,7 +586,7 @@ namespace Capture2.Capture_The_Webcam
 
         private void Main_Frm_MouseDown(object sender, MouseEventArgs e)
         {
-            mouseOffset = checked(new Point(0 - e.X, 0 - e.Y));
+            mouseOffset = checked(new Point(-e.X, -e.Y));
             if (e.Button == MouseButtons.Right)
             {
                 OpenMenu();
@@ -603,7 +603,7 @@ namespace Capture2.Capture_The_Webcam
             }
         }
 
-        private void Form1_Resize1(object sender, EventArgs e)
+        private void Form1_Resize(object sender, EventArgs e)
         {
             if (WindowState == FormWindowState.Minimized)
             {
@@ -686,7 +686,7 @@ namespace Capture2.Capture_The_Webcam
 
         private void OpenMenu()
         {
-            Menu_Main.Show(new Point(Cursor.Position.X, Cursor.Position.Y));
+            Menu_Main.Show(Cursor.Position);
         }
 
         private void ResizeFORM()
@@ -748,7 +748,7 @@ namespace Capture2.Capture_The_Webcam
             {
                 KeyWordStart();
                 if (valTrace == 1)
-                    Location = new Point(Cursor.Position.X + 0, Cursor.Position.Y + 40);
+                    Location = new Point(Cursor.Position.X, Cursor.Position.Y + 40);
             }
             catch (Exception ERR_Timo_Tick)
             {
